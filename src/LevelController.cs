@@ -158,12 +158,12 @@ public class LevelController : MonoBehaviour {
             // neighbour columns in the next row depend on this row's parity.
             bool isLongColumn = (y % 2 == 0 ? false : true);
             // For an odd (short) row the slots below sit at x and x+1; for an even (long) row they
-            // sit at x-1 and x, clamped to 0 at the left edge.
+            // sit at x-1 and x, the first of them missing at the left edge.
             int indexOffset = (isLongColumn ? x : (x > 0 ? x - 1 : 0));
             // Clamps to the last valid index of the row being read (y+1), whose length is the
             // opposite of this row's: e.g. ballsPerRow 8, even y, x 7 gives offset 6 and limit 6,
             // so only one holder.
-            int limit = Mathf.Min(indexOffset + 1, (isLongColumn ? ballsPerRow - 1 : ballsPerRow - 2));
+            int limit = Mathf.Min((isLongColumn ? x + 1 : x), (isLongColumn ? ballsPerRow - 1 : ballsPerRow - 2));
             for (int i = indexOffset; i <= limit; i++)
             {
                 nodes.Add(nodeMap[i, y + 1]);
@@ -183,7 +183,7 @@ public class LevelController : MonoBehaviour {
 
         bool isLongColumn = (y % 2 == 0 ? false : true);
         int indexOffset = ( isLongColumn ? x : ( x > 0 ? x - 1 : 0 ) );
-        int limit = Mathf.Min(indexOffset + 1, (isLongColumn ? ballsPerRow - 1 : ballsPerRow - 2));
+        int limit = Mathf.Min((isLongColumn ? x + 1 : x), (isLongColumn ? ballsPerRow - 1 : ballsPerRow - 2));
         //If we aren't already at the top level get the node above us in the map
         if (y > 0)
         {
