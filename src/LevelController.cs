@@ -156,14 +156,14 @@ public class LevelController : MonoBehaviour {
         {
             // Even rows hold ballsPerRow slots and odd rows one fewer, offset half a slot, so
             // neighbour columns in the next row depend on this row's parity.
-            bool isLongColumn = (y % 2 == 0 ? false : true);
+            bool isShortRow = (y % 2 == 0 ? false : true);
             // For an odd (short) row the slots below sit at x and x+1; for an even (long) row they
             // sit at x-1 and x, the first of them missing at the left edge.
-            int indexOffset = (isLongColumn ? x : (x > 0 ? x - 1 : 0));
+            int indexOffset = (isShortRow ? x : (x > 0 ? x - 1 : 0));
             // Clamps to the last valid index of the row being read (y+1), whose length is the
             // opposite of this row's: e.g. ballsPerRow 8, even y, x 7 gives offset 6 and limit 6,
             // so only one holder.
-            int limit = Mathf.Min((isLongColumn ? x + 1 : x), (isLongColumn ? ballsPerRow - 1 : ballsPerRow - 2));
+            int limit = Mathf.Min((isShortRow ? x + 1 : x), (isShortRow ? ballsPerRow - 1 : ballsPerRow - 2));
             for (int i = indexOffset; i <= limit; i++)
             {
                 nodes.Add(nodeMap[i, y + 1]);
@@ -181,9 +181,9 @@ public class LevelController : MonoBehaviour {
 
         List<BubbleNode> nodes = new List<BubbleNode>();
 
-        bool isLongColumn = (y % 2 == 0 ? false : true);
-        int indexOffset = ( isLongColumn ? x : ( x > 0 ? x - 1 : 0 ) );
-        int limit = Mathf.Min((isLongColumn ? x + 1 : x), (isLongColumn ? ballsPerRow - 1 : ballsPerRow - 2));
+        bool isShortRow = (y % 2 == 0 ? false : true);
+        int indexOffset = ( isShortRow ? x : ( x > 0 ? x - 1 : 0 ) );
+        int limit = Mathf.Min((isShortRow ? x + 1 : x), (isShortRow ? ballsPerRow - 1 : ballsPerRow - 2));
         //If we aren't already at the top level get the node above us in the map
         if (y > 0)
         {
@@ -208,7 +208,7 @@ public class LevelController : MonoBehaviour {
         }
 
         //need to account for short columns
-        if (x < (isLongColumn ? ballsPerRow - 2 : ballsPerRow - 1))
+        if (x < (isShortRow ? ballsPerRow - 2 : ballsPerRow - 1))
         {
             nodes.Add(nodeMap[x + 1, y]);
         }
