@@ -44,7 +44,7 @@ public class LauncherController : MonoBehaviour {
             return;
         }
 
-        GameObject newBubble = Instantiate(bubble, target.transform.position, Quaternion.identity) as GameObject;
+        GameObject newBubble = Instantiate(bubble, target.transform.position, Quaternion.identity);
         Bubble attackBubble = newBubble.GetComponent<Bubble>();
         attackBubble.color = attackColor;
         attackBubble.Lock(target);

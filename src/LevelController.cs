@@ -85,7 +85,7 @@ public class LevelController : MonoBehaviour {
                 for (int j = 0; j < longRowsX.Count; j++)
                 {
                     float x = longRowsX[j];
-                    GameObject newNode = Instantiate(node, new Vector2(x, y), Quaternion.identity) as GameObject;
+                    GameObject newNode = Instantiate(node, new Vector2(x, y), Quaternion.identity);
                     newNode.GetComponent<BubbleNode>().SetPosition(j, i);
                     // The map is indexed [column, row]; odd rows leave the last column slot unset.
                     nodeMap[j, i] = newNode.GetComponent<BubbleNode>();
@@ -96,7 +96,7 @@ public class LevelController : MonoBehaviour {
                 for (int j = 0; j < shortRowsX.Count; j++)
                 {
                     float x = shortRowsX[j];
-                    GameObject newNode = Instantiate(node, new Vector2(x, y), Quaternion.identity) as GameObject;
+                    GameObject newNode = Instantiate(node, new Vector2(x, y), Quaternion.identity);
                     newNode.GetComponent<BubbleNode>().SetPosition(j, i);
                     nodeMap[j, i] = newNode.GetComponent<BubbleNode>();
                 }
@@ -106,7 +106,7 @@ public class LevelController : MonoBehaviour {
         // The launcher sits below the grid top by levelHeight plus launcherAdjustY, at z -5 so it
         // draws in front of the nodes.
         GameObject newLauncher = Instantiate(launcher, new Vector3(transform.position.x, 
-                transform.position.y - levelHeight + launcherAdjustY,-5.0f),Quaternion.identity) as GameObject;
+                transform.position.y - levelHeight + launcherAdjustY,-5.0f),Quaternion.identity);
 
         launchControls = newLauncher.GetComponentInChildren<LauncherController>();
         // Hands this board's settings to the launcher so its shots and attacks report back to this
