@@ -156,7 +156,7 @@ public class LevelController : MonoBehaviour {
         {
             // Even rows hold ballsPerRow slots and odd rows one fewer, offset half a slot, so
             // neighbour columns in the next row depend on this row's parity.
-            bool isShortRow = (y % 2 == 0 ? false : true);
+            bool isShortRow = y % 2 != 0;
             // For an odd (short) row the slots below sit at x and x+1; for an even (long) row they
             // sit at x-1 and x, the first of them missing at the left edge.
             int indexOffset = (isShortRow ? x : (x > 0 ? x - 1 : 0));
@@ -181,7 +181,7 @@ public class LevelController : MonoBehaviour {
 
         List<BubbleNode> nodes = new List<BubbleNode>();
 
-        bool isShortRow = (y % 2 == 0 ? false : true);
+        bool isShortRow = y % 2 != 0;
         int indexOffset = ( isShortRow ? x : ( x > 0 ? x - 1 : 0 ) );
         int limit = Mathf.Min((isShortRow ? x + 1 : x), (isShortRow ? ballsPerRow - 1 : ballsPerRow - 2));
         //If we aren't already at the top level get the node above us in the map
