@@ -230,13 +230,13 @@ public class LevelController : MonoBehaviour {
             min += len / 2;
         }
 
-        List<float> Vals = new List<float>();
+        List<float> values = new List<float>();
 
         for(int i = 0; i < num; i++) {
-            Vals.Add(min + (i * len));
+            values.Add(min + (i * len));
         }
 
-        return Vals;
+        return values;
     }
 
     public void DelayCheckAll()
