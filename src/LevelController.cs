@@ -304,7 +304,7 @@ public class LevelController : MonoBehaviour {
 
     private void PopHalfBalls()
     {
-        List<BubbleNode> halfset = new List<BubbleNode>();
+        List<BubbleNode> occupiedset = new List<BubbleNode>();
 
         for (int y = ballsPerColumn - 1; y >= 0; y--)
         {
@@ -315,14 +315,14 @@ public class LevelController : MonoBehaviour {
                 BubbleNode n = nodeMap[x, y];
                 if (n.occupied)
                 {
-                    halfset.Add(n);
+                    occupiedset.Add(n);
                 }
             }
         }
 
         //Pop at random
         List<Bubble> remainingBubbles = new List<Bubble>();
-        foreach(BubbleNode n in halfset)
+        foreach(BubbleNode n in occupiedset)
         {
             Bubble currentBubble = n.occupant.GetComponent<Bubble>();
             // About half the bubbles pop outright; the rest are gathered and dropped together
